@@ -17,7 +17,7 @@ public class LaterNightsMod : BaseUnityPlugin
     {
         // Plugin startup logic
         new Harmony("modder.lethalcompany.laternights").PatchAll(typeof(Patches));
-        Logger.LogInfo($"Later Nights mod loaded");
+        Logger.LogInfo("Later Nights mod loaded");
     }
 }
 
@@ -70,7 +70,7 @@ public static class Patches
         // Minutes since 6:00. For example, 0.8 * 1440 + 360 = 1512, which is hour 25 and shows as
         // 01 AM.
         var time = ((int)(timeNormalized * (60f * numberOfHours))) + 360;
-        var hour = (int)Mathf.Floor((float)(time / 60f));
+        var hour = (int)Mathf.Floor(time / 60f);
         // Before midnight the game's own clock text stays as it is.
         if (hour < 24)
             return;
