@@ -119,15 +119,15 @@ public static class Patches
 
     [HarmonyPatch(typeof(RoundManager), nameof(RoundManager.SpawnEnemiesOutside))]
     [HarmonyTranspiler]
-    static IEnumerable<CodeInstruction> SpawnEnemiesOutside(IEnumerable<CodeInstruction> i) => Swap(i, false);
+    static IEnumerable<CodeInstruction> SpawnEnemiesOutside(IEnumerable<CodeInstruction> instructions) => Swap(instructions, false);
 
     [HarmonyPatch(typeof(RoundManager), nameof(RoundManager.SpawnDaytimeEnemiesOutside))]
     [HarmonyTranspiler]
-    static IEnumerable<CodeInstruction> SpawnDaytimeEnemiesOutside(IEnumerable<CodeInstruction> i) => Swap(i, false);
+    static IEnumerable<CodeInstruction> SpawnDaytimeEnemiesOutside(IEnumerable<CodeInstruction> instructions) => Swap(instructions, false);
 
     [HarmonyPatch(typeof(RoundManager), nameof(RoundManager.SpawnRandomDaytimeEnemy))]
     [HarmonyTranspiler]
-    static IEnumerable<CodeInstruction> SpawnRandomDaytimeEnemy(IEnumerable<CodeInstruction> i) => Swap(i, false);
+    static IEnumerable<CodeInstruction> SpawnRandomDaytimeEnemy(IEnumerable<CodeInstruction> instructions) => Swap(instructions, false);
 
     [HarmonyPatch(typeof(RoundManager), nameof(RoundManager.SpawnRandomDaytimeEnemy))]
     [HarmonyPrefix]
@@ -149,9 +149,9 @@ public static class Patches
 
     [HarmonyPatch(typeof(RoundManager), nameof(RoundManager.AssignRandomEnemyToVent))]
     [HarmonyTranspiler]
-    static IEnumerable<CodeInstruction> AssignRandomEnemyToVent(IEnumerable<CodeInstruction> i) => Swap(i, true);
+    static IEnumerable<CodeInstruction> AssignRandomEnemyToVent(IEnumerable<CodeInstruction> instructions) => Swap(instructions, true);
 
     [HarmonyPatch(typeof(RoundManager), nameof(RoundManager.AdvanceHourAndSpawnNewBatchOfEnemies))]
     [HarmonyTranspiler]
-    static IEnumerable<CodeInstruction> AdvanceHour(IEnumerable<CodeInstruction> i) => Swap(i, true);
+    static IEnumerable<CodeInstruction> AdvanceHour(IEnumerable<CodeInstruction> instructions) => Swap(instructions, true);
 }
